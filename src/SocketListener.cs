@@ -62,6 +62,7 @@ namespace GalnoTix.Components
                                     Log.Info($"Metod Adı : {Utils.GetCurrentMethod()}" + "WeltaRel.exe den çıkış yapılıyor");
                                     Dispose();
                                     Application.Exit();
+                                    return;
                                 }
                             }
                         }
