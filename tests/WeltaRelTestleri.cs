@@ -97,5 +97,4 @@ public class WeltaRelTestleri
         Assert.Equal(File.ReadAllBytes(klasor + "../../../../stubs/out/guncelleme/2.0/connector.jar"), File.ReadAllBytes(klasor + "connector.jar"));
         Kapat();
     }
-
 }
