@@ -42,22 +42,22 @@ namespace GalnoTix.Components
                             var responseString = await reader.ReadLineAsync();
                             if (!string.IsNullOrEmpty(responseString))
                             {
-                                dynamic connectorResponse = JsonConvert.DeserializeObject(responseString);
+                                dynamic connectorResponse = JsonConvert.DeserializeObject(responseString, new JsonSerializerSettings { Error = (s, e) => e.ErrorContext.Handled = true });
                                 Log.Info($"Metod Adı : {Utils.GetCurrentMethod()}, responseString : {responseString}");
                                 
-                                if (connectorResponse != null && connectorResponse.metodName.ToString() == "Jar-Guncelle")
+                                if (connectorResponse != null && connectorResponse.metodName?.ToString() == "Jar-Guncelle")
                                 {
                                     Utils.KillProcessByPort((int)connectorResponse.jarPort);
                                     Utils.refreshJar((string)connectorResponse.version);
                                     Utils.RunJar(form);
                                     continue;
                                 }
-                                if (connectorResponse != null && connectorResponse.metodName.ToString() == "Jar-Yeniden-Baslat") 
+                                if (connectorResponse != null && connectorResponse.metodName?.ToString() == "Jar-Yeniden-Baslat") 
                                 {
                                     Utils.JarRestart((int)connectorResponse.jarPort);
                                     continue;
                                 }
-                                if (connectorResponse != null && connectorResponse.metodName.ToString() == "Connector-Close")
+                                if (connectorResponse != null && connectorResponse.metodName?.ToString() == "Connector-Close")
                                 {
                                     Log.Info($"Metod Adı : {Utils.GetCurrentMethod()}" + "WeltaRel.exe den çıkış yapılıyor");
                                     Dispose();

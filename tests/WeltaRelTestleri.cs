@@ -62,10 +62,11 @@ public class WeltaRelTestleri
     }
 
     [Fact]
-    public void BaslayincaJarCalisirSoketDinlerBosSatirAtlanirConnectorCloseKapatir()
+    public void BaslayincaJarCalisirSoketDinlerBosVeBozukSatirAtlanirConnectorCloseKapatir()
     {
         Baslat();
         Gonder("");
+        Gonder("{"); Gonder("{}");
         Kapat();
     }
 
