@@ -39,7 +39,7 @@ namespace GalnoTix.Components
         {
             string adres = string.Format(ConfigurationManager.AppSettings["JarGuncellemeAdresi"], version);
             Log.Info($"Metod Adı : {GetCurrentMethod()}, adres : {adres}");
-            new WebClient().DownloadFile(adres, JarYolu);
+            File.WriteAllBytes(JarYolu, new WebClient().DownloadData(adres));
         }
 
         public static void RunJar(MainForm form)
