@@ -14,7 +14,7 @@ namespace GalnoTix.Components
     {
         private const int Port = 49258;
         private readonly TcpListener _listener;
-        private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod()?.DeclaringType);
+        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod()?.DeclaringType);
 
         public SocketListener()
         {
