@@ -73,7 +73,7 @@ namespace GalnoTix.Components
             catch (Exception ex)
             {
                 Log.Error($"Metod Name : {Utils.GetCurrentMethod()}, Hata : {ex}", ex);
-                MessageBox.Show(ex.Message, "Doğru Connector", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(ex.Message, Marka.ProgramAdi, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
         }
     }
