@@ -31,7 +31,7 @@ namespace GalnoTix.Components
         {
             try
             {
-                Log.Info($"Metod Adı : StartListeningAsync, metoduna girildi.");
+                Log.Info("Metod Adı : StartListeningAsync, metoduna girildi.");
                 while (true)
                 {
                     using (var client = await _listener.AcceptTcpClientAsync())
@@ -59,7 +59,7 @@ namespace GalnoTix.Components
                                 }
                                 if (connectorResponse != null && connectorResponse.metodName?.ToString() == "Connector-Close")
                                 {
-                                    Log.Info($"Metod Adı : {Utils.GetCurrentMethod()}" + "WeltaRel.exe den çıkış yapılıyor");
+                                    Log.Info($"Metod Adı : {Utils.GetCurrentMethod()}{Marka.ExeAdi} den çıkış yapılıyor");
                                     Dispose();
                                     Application.Exit();
                                     return;
